@@ -96,7 +96,7 @@ namespace UnityEngine
             return loaded as T;
         }
 
-        // Assets already loaded stay usable either way; only the bundle's own data is let go.
+        // Lets the bundle's data go and keeps loaded assets, as Unload(false) does, the only call made.
         public void Unload(bool unloadAllLoadedObjects)
         {
             assets = null;
