@@ -101,6 +101,8 @@ namespace BeeBomber
             return;
         }
 
+        if (ObjectDB.instance.m_recipes.Contains((Recipe)stickrecipe)) return;
+
         Debug.Log("Making Recipes");
 
         TestRecipe();

@@ -92,6 +92,8 @@ namespace BeeBomber.Tests
                 "Recipe_Bombs 20 BeeBombs: Honey 20+1 True",
             }, recipes);
             Assert.NotNull(db.GetItemPrefab("BeeBombs"));
+            WokenDB().CopyOtherDB(db);
+            Assert.Equal(3, ObjectDB.instance.m_recipes.Count);
         }
 
         [Fact]
