@@ -105,7 +105,7 @@ namespace BeeBomber
 
         Debug.Log("Making Recipes");
 
-        TestRecipe();
+        StickRecipe();
 	    BombRecipe();
 
         // This runs after both recipes are added so that hash-based lookups can see the new items.
@@ -118,7 +118,7 @@ namespace BeeBomber
     }
 }
 
-        public static void TestRecipe()
+        public static void StickRecipe()
 		{
 			GameObject Honey = ObjectDB.instance.GetItemPrefab("Honey");
 			GameObject Queen = ObjectDB.instance.GetItemPrefab("QueenBee");
