@@ -4,7 +4,6 @@ using System.Reflection;
 using BepInEx;
 using HarmonyLib;
 using UnityEngine;
-using static Recipe;
 
 namespace BeeBomber
 {
@@ -134,7 +133,7 @@ namespace BeeBomber
 			itemRecipeStick.m_enabled = true;
 			// Wood starts at 5 and adds 2 per quality level. The queen bee is not returned when
 			// the item is broken down.
-			itemRecipeStick.m_resources = (new Piece.Requirement[]
+			itemRecipeStick.m_resources = new Piece.Requirement[]
 			{
 				new Piece.Requirement
 				{
@@ -157,7 +156,7 @@ namespace BeeBomber
 					m_amountPerLevel = 1,
 					m_recover = false
 				},
-			});
+			};
 			Debug.Log("Loaded BeeHiveBomber Recipe");
 			ObjectDB.instance.m_recipes.Add(itemRecipeStick);
 		}
@@ -173,7 +172,7 @@ namespace BeeBomber
 			itemRecipeBomb.m_minStationLevel = 1;
 			itemRecipeBomb.m_item = bombammo.GetComponent<ItemDrop>();
 			itemRecipeBomb.m_enabled = true;
-			itemRecipeBomb.m_resources = (new Piece.Requirement[]
+			itemRecipeBomb.m_resources = new Piece.Requirement[]
 			{
 				new Piece.Requirement
 				{
@@ -182,7 +181,7 @@ namespace BeeBomber
 					m_amountPerLevel = 1,
 					m_recover = true
 				},
-			});
+			};
 			Debug.Log("Loaded BeeHive Bombs Recipe");
 			ObjectDB.instance.m_recipes.Add(itemRecipeBomb);
 		}
