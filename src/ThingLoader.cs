@@ -7,7 +7,7 @@ using UnityEngine;
 
 namespace BeeBomber
 {
-    [BepInPlugin("BeeBomber", "BeeBomber", "0.0.2")]
+    [BepInPlugin(PluginId, "BeeBomber", "0.0.2")]
     public class ThingLoader : BaseUnityPlugin
     {
         public const string PluginId = "BeeBomber";
